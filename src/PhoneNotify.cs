@@ -359,14 +359,26 @@ public class PhoneNotify : Script
         while (i < arr.Length)
         {
             // After the whole line is reversed, every run of LTR chars is reversed again to
-            // restore its own order. "abc 12" inside Arabic reads abc and 12, not cba and 21.
-            // Spaces and punctuation do not count as LTR, so they break runs.
+            // restore its own order. Spaces and punctuation between two LTR chars, with no Arabic
+            // letter between, belong to the run, so "abc 10:30" inside Arabic reads abc 10:30.
             if (IsLtrChar(arr[i]))
             {
-                int e = i;
-                while (e < arr.Length && IsLtrChar(arr[e])) e++;
-                Array.Reverse(arr, i, e - i);
-                i = e;
+                int e = i, end = i;
+                while (e < arr.Length && (IsLtrChar(arr[e]) || !IsArabicChar(arr[e])))
+                {
+                    if (IsLtrChar(arr[e])) end = e;
+                    e++;
+                }
+                Array.Reverse(arr, i, end + 1 - i);
+                i = end + 1;
+            }
+            // A surrogate pair outside a run was swapped by the reversal: put its halves back.
+            else if (char.IsLowSurrogate(arr[i]) && i + 1 < arr.Length && char.IsHighSurrogate(arr[i + 1]))
+            {
+                char low = arr[i];
+                arr[i] = arr[i + 1];
+                arr[i + 1] = low;
+                i += 2;
             }
             else i++;
         }

@@ -168,9 +168,9 @@ public class PhoneNotifyTests : IDisposable
     [Fact]
     public void ArabicIsShapedReversedAndRightAligned()
     {
-        Send(B64("chat") + "|" + B64("سلام") + "|" + B64("كَتب abc 123"), B64("Latin") + "|" + B64("abc 123"));
+        Send(B64("chat") + "|" + B64("سلام") + "|" + B64("كَتب abc 1.5"), B64("Latin") + "|" + B64("abc 123"));
         List<object> frame = Tick(0f);
-        Assert.Equal(new[] { "CHAT", ":\uFEE1\uFEFC\uFEB3", "123 abc \uFE90\uFE98\uFEDB" }, Texts(frame));
+        Assert.Equal(new[] { "CHAT", ":\uFEE1\uFEFC\uFEB3", "abc 1.5 \uFE90\uFE98\uFEDB" }, Texts(frame));
         Assert.All(CardTexts(frame), t => Assert.Equal(Alignment.Right, t.Alignment));
         frame = NextCard();
         Assert.Equal(new[] { "MESSAGE", "Latin:", "abc 123" }, Texts(frame));
